@@ -561,26 +561,31 @@ namespace mixibrowse {
 			// 
 			this.menuFontLargest.Index = 0;
 			this.menuFontLargest.Text = "最大(&G)";
+			this.menuFontLargest.Click += new System.EventHandler(this.menuFontLargest_Click);
 			// 
 			// menuFontLarge
 			// 
 			this.menuFontLarge.Index = 1;
 			this.menuFontLarge.Text = "大(&L)";
+			this.menuFontLarge.Click += new System.EventHandler(this.menuFontLarge_Click);
 			// 
 			// menuFontMedium
 			// 
 			this.menuFontMedium.Index = 2;
 			this.menuFontMedium.Text = "中(&M)";
+			this.menuFontMedium.Click += new System.EventHandler(this.menuFontMedium_Click);
 			// 
 			// menuFontSmaller
 			// 
 			this.menuFontSmaller.Index = 3;
 			this.menuFontSmaller.Text = "小(&S)";
+			this.menuFontSmaller.Click += new System.EventHandler(this.menuFontSmaller_Click);
 			// 
 			// menuFontSmallest
 			// 
 			this.menuFontSmallest.Index = 4;
 			this.menuFontSmallest.Text = "最小(&A)";
+			this.menuFontSmallest.Click += new System.EventHandler(this.menuFontSmallest_Click);
 			// 
 			// menuItem15
 			// 
@@ -970,6 +975,37 @@ namespace mixibrowse {
 			// ShowDialog blocks until the dialog closes, so the sidebar is rebuilt only after the
 			// update has finished with root.
 			sideBar.UpdateTab();
+		}
+
+		/// <summary>
+		/// 表示 - 文字のサイズ
+		/// </summary>
+		private void SetFontSize(int size) {
+			MxWebBrowser wb = browserPane.GetCurBrowser();
+			if (wb == null) return;
+			object level = size;
+			object nothing = null;
+			wb.ExecWB(OLECMDID.OLECMDID_ZOOM, OLECMDEXECOPT.OLECMDEXECOPT_DONTPROMPTUSER, ref level, ref nothing);
+		}
+
+		private void menuFontLargest_Click(object sender, System.EventArgs e) {
+			SetFontSize(4);
+		}
+
+		private void menuFontLarge_Click(object sender, System.EventArgs e) {
+			SetFontSize(3);
+		}
+
+		private void menuFontMedium_Click(object sender, System.EventArgs e) {
+			SetFontSize(2);
+		}
+
+		private void menuFontSmaller_Click(object sender, System.EventArgs e) {
+			SetFontSize(1);
+		}
+
+		private void menuFontSmallest_Click(object sender, System.EventArgs e) {
+			SetFontSize(0);
 		}
 
 		/// <summary>

@@ -3,8 +3,7 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 /// <summary>
-/// COM declaration of IOleCommandTarget. Its GUID must stay identical to IOleCommandTargetGuid,
-/// which Exec passes as the command group.
+/// COM declaration of IOleCommandTarget.
 /// </summary>
 [ComImport()]
 [Guid("b722bccb-4e68-101b-a2bc-00aa00404770")]
@@ -26,14 +25,30 @@ public struct OLECMD
 	public uint cmdf;
 }
 
+[StructLayout(LayoutKind.Sequential, CharSet=CharSet.Unicode)]
+public struct OLECMDTEXT
+{
+	public uint cmdtextf;
+	public uint cwActual;
+	public uint cwBuf;
+	[MarshalAs(UnmanagedType.ByValTStr, SizeConst=1)]
+	public string rgwz;
+}
+
 namespace mixibrowse
 {
 public class MxWebBrowser : AxSHDocVw.AxWebBrowser
 {
-	private Guid IOleCommandTargetGuid = new System.Guid("b722bccb-4e68-101b-a2bc-00aa00404770");
+	// CGID_WebBrowser, the command group of Find (1) and View Source (2), which Exec passes.
+	private Guid CGID_WebBrowser = new System.Guid("ED016940-BD5B-11cf-BA4E-00C04FD70816");
 
 	private bool backable = false;
 	private bool forwardable = false;
+
+	public MxWebBrowser()
+	{
+		CommandStateChange += new AxSHDocVw.DWebBrowserEvents2_CommandStateChangeEventHandler(OnCommandStatusChange);
+	}
 	
 	public bool Backable
 	{
@@ -96,7 +111,7 @@ public class MxWebBrowser : AxSHDocVw.AxWebBrowser
 		// The cast throws InvalidCastException if the loaded document does not implement
 		// IOleCommandTarget.
 		IOleCommandTarget oct = (IOleCommandTarget) this.Document;
-			oct.Exec(ref IOleCommandTargetGuid,
+			oct.Exec(ref CGID_WebBrowser,
 			         nCmdId, nCmdExecOpt, ref pvaIn, ref pvaOut);
 	}
 }

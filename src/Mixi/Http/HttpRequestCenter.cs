@@ -239,7 +239,7 @@ namespace Mixi.Http
 		/// </summary>
 		private void CallDownloadCompleteEvent(ArrayList completeEventList, HttpPageRequestType type)
 		{
-			foreach(Object obj in completeEventList.ToArray())
+			foreach(object obj in completeEventList.ToArray())
 			{
 				if(obj is DownloadCompleteEvent)
 				{
