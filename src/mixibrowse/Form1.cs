@@ -142,6 +142,7 @@ namespace mixibrowse {
 	            // Centering uses DefaultSize, which was set just before.
 	            this.CenterToScreen();
 	        } else {
+	            this.StartPosition = FormStartPosition.Manual;
 	            this.Location = settings.WindowLocation;
 	            this.ClientSize = settings.WindowSize;
 	            this.WindowState = (settings.IsMaximized) ? FormWindowState.Maximized : FormWindowState.Normal;

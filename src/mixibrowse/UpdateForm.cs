@@ -32,6 +32,14 @@ namespace mixibrowse
 
 			this.root = root;
 			updateThread = new System.Threading.Thread(new ThreadStart(ThreadProc));
+		}
+
+		/// <summary>
+		/// The worker starts once the window exists, since LogUpdate invokes on it.
+		/// </summary>
+		protected override void OnLoad(EventArgs e)
+		{
+			base.OnLoad(e);
 			updateThread.Start();
 		}
 
