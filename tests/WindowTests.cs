@@ -161,10 +161,10 @@ public class WindowTests
 
 		form = App.NewForm(Settings.Deserialise(path), false);
 		sideBar = (SideBar)App.Get(form, "sideBar");
-		Assert.Equal(new Size(500, 400), form.ClientSize);
-		Assert.Equal(180, sideBar.Width);
 		form.Show();
 		Assert.Equal(new Point(40, 30), form.Location);
+		Assert.Equal(new Size(500, 400), form.ClientSize);
+		Assert.Equal(180, sideBar.Width);
 		Assert.False(sideBar.Visible || form.Splitter.Visible || form.StatusBar.Visible);
 		App.Click(form, "menuViewExplorerBarDisplay");
 		Assert.True(MixiBrowse.Settings.showSideBar && form.Splitter.Visible);

@@ -143,6 +143,9 @@ namespace mixibrowse {
 	            this.CenterToScreen();
 	        } else {
 	            this.StartPosition = FormStartPosition.Manual;
+	            // The saved sizes are already in this screen's pixels, so the form does not scale
+	            // them again for its font when it loads.
+	            this.AutoScale = false;
 	            this.Location = settings.WindowLocation;
 	            this.ClientSize = settings.WindowSize;
 	            this.WindowState = (settings.IsMaximized) ? FormWindowState.Maximized : FormWindowState.Normal;
