@@ -20,7 +20,7 @@ public class UpdateTests : IClassFixture<MixiServer>
 	static HttpPage Page(string page) => HttpRequestCenter.Instance.GetHttpPage("http://mixi.jp/" + page);
 
 	/// <summary>Lets the next download pass HttpPage's one-minute cache.</summary>
-	static void Expire(string page) => Page(page).GetType().GetField("lastUpdate", (System.Reflection.BindingFlags)36).SetValue(Page(page), DateTime.MinValue);
+	static void Expire(string page) => Page(page).GetType().GetField("lastUpdate", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(Page(page), DateTime.MinValue);
 
 	static MixiObjectFactoryFolder Folder(MixiObjectRoot root, int tab) => (MixiObjectFactoryFolder)((MixiObject)root.Children[tab]).Children[0];
 

@@ -1,10 +1,6 @@
 using System;
 using System.Collections;
-using System.IO;
-using System.Xml;
 using System.Xml.Serialization;
-
-using mixibrowse;
 
 namespace Mixi.Object
 {

@@ -85,8 +85,9 @@ namespace Mixi.Object
 					{
 						community = new MixiObjectComponent(WebUtility.HtmlDecode(m.Groups["community"].Value), MixiObjectType.COMMUNITY);
 						community["Url"] = "view_community.pl?id=" + comm;
-						if(old[community["Url"]] is MixiObjectComponent)
-							community.Expanded = ((MixiObjectComponent)old[community["Url"]]).Expanded;
+						MixiObjectComponent oldCommunity = old[community["Url"]] as MixiObjectComponent;
+						if(oldCommunity != null)
+							community.Expanded = oldCommunity.Expanded;
 						communities[comm] = community;
 						list.Add(community);
 					}
@@ -109,8 +110,9 @@ namespace Mixi.Object
 		{
 			MixiObject entry = new MixiObject(WebUtility.HtmlDecode(name), type);
 			entry["Url"] = WebUtility.HtmlDecode(url);
-			if(old[entry["Url"]] != null)
-				entry.Visited = ((MixiObject)old[entry["Url"]]).Visited;
+			MixiObject oldEntry = (MixiObject)old[entry["Url"]];
+			if(oldEntry != null)
+				entry.Visited = oldEntry.Visited;
 			return entry;
 		}
 
