@@ -41,19 +41,23 @@ public class UpdateTests : IClassFixture<MixiServer>
 		var form = App.NewForm(new Settings());
 		form.Show();
 		var tabs = (TabControl)App.Get(App.Get(form, "sideBar"), "tabControl");
-		tabs.SelectedIndex = 1;
-		tabs.TabPages[1].Controls[0].Focus();
 		string log = null;
-		// The second update, within a minute, logs at once from the cache.
-		for (int i = 0; i < 2; i++)
+		// The rebuild survives either tab's tree holding the focus; the second update, within a
+		// minute, logs at once from the cache.
+		for (int i = 1; i >= 0; i--)
+		{
+			tabs.SelectedIndex = i;
+			tabs.TabPages[i].Controls[0].Focus();
 			App.WhileModal<UpdateForm>(() => App.Click(form, "menuUpdateSideBar"), 20000,
 				dialog => log = ((TextBox)App.Get(dialog, "textBox")).Text);
+		}
 		Assert.Null(log);
 
 		Assert.Equal("晩ご飯 <&> (たろう)=view_diary.pl?id=1001&owner_id=9", Names(Folder(form.MixiObjectRoot, 0).Children));
 		Assert.Equal("猫好き=view_community.pl?id=77[オフ会=view_bbs.pl?id=501&comm_id=77;写真=view_bbs.pl?id=503&comm_id=77];" +
 			"読書会=view_community.pl?id=90[本=view_bbs.pl?id=502&comm_id=90]", Names(Folder(form.MixiObjectRoot, 1).Children));
 		Assert.Equal("猫好き", ((TreeView)tabs.TabPages[1].Controls[0]).Nodes[0].Nodes[0].Text);
+		Assert.Same(tabs.TabPages[0].Controls[0], ((SideBar)App.Get(form, "sideBar")).GetActiveTree());
 		form.Dispose();
 	}
 

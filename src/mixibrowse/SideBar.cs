@@ -147,9 +147,9 @@ namespace mixibrowse
 		public void UpdateTab()
 		{
 			// Rebuilds everything from the root, so clearing first keeps repeated calls from
-			// duplicating tabs. The first tab is selected first: under Mono, clearing fails while a
-			// later tab is selected and holds the focus.
-			tabControl.SelectedIndex = 0;
+			// duplicating tabs. No tab is selected first: under Mono, clearing fails while a selected
+			// tab holds the focus.
+			tabControl.SelectedIndex = -1;
 			tabControl.TabPages.Clear();
 			int nTab = 0;
 
