@@ -3,7 +3,9 @@
 # 127.0.0.1, reached through http_proxy, and the stand-in cookie store (libwininet.so reads
 # MIXI_COOKIES; cookies.txt holds the data file's session, so the program is logged in).
 # Log out: MIXI_COOKIES=/dev/null bash stubs/start.sh
+# stubs/ goes on PATH for the Internet Options applet's stand-in (inetcpl.cpl).
 cd "$(dirname "$0")/.."
+export PATH=$PWD/stubs:$PATH
 PORT=${MIXI_PORT:-18080}
 export MIXI_COOKIES=${MIXI_COOKIES:-$PWD/stubs/cookies.txt}
 export http_proxy=http://127.0.0.1:$PORT/

@@ -17,6 +17,8 @@ static class App
 {
 	const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
 
+	public static readonly string Stubs = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs"));
+
 	public static object Get(object o, string field) => o.GetType().GetField(field, Any).GetValue(o);
 
 	/// <summary>A main window as Main makes it; fresh starts from no tree file.</summary>
@@ -60,7 +62,6 @@ public class MixiServer : IDisposable
 
 	public MixiServer()
 	{
-		string stubs = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs"));
 		string cookies = Path.GetTempFileName();
 		File.WriteAllText(cookies, "http://mixi.jp/ BF_SESSION=" + Session + "\n");
 		Environment.SetEnvironmentVariable("MIXI_COOKIES", cookies);
@@ -69,7 +70,7 @@ public class MixiServer : IDisposable
 		l.Start();
 		int port = ((IPEndPoint)l.LocalEndpoint).Port;
 		l.Stop();
-		process = Process.Start(new ProcessStartInfo("python3", $"\"{stubs}/mixi_server.py\" {port} \"{data}\"") { UseShellExecute = false, RedirectStandardError = true });
+		process = Process.Start(new ProcessStartInfo("python3", $"\"{App.Stubs}/mixi_server.py\" {port} \"{data}\"") { UseShellExecute = false, RedirectStandardError = true });
 		process.ErrorDataReceived += (s, e) => { };
 		process.BeginErrorReadLine();
 		for (int i = 0; i < 100; i++)

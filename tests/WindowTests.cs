@@ -143,6 +143,15 @@ public class WindowTests
 	}
 
 	[Fact]
+	public void InternetOptionsOpensAppletFoundOnPath()
+	{
+		Environment.SetEnvironmentVariable("PATH", App.Stubs + ":" + Environment.GetEnvironmentVariable("PATH"));
+		var form = App.NewForm(new Settings());
+		App.Click(form, "menuInternetOption");
+		form.Dispose();
+	}
+
+	[Fact]
 	public void WindowLayoutIsKeptBetweenRuns()
 	{
 		var settings = new Settings();
