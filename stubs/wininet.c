@@ -2,8 +2,8 @@
  * Stand-in for WinINet's InternetGetCookie (wininet.dll), which Mono loads as libwininet.so.
  * It reads the cookie store named by the environment variable MIXI_COOKIES: a plain file with
  * one cookie a line, "<url> <name>=<value>", such as "http://mixi.jp/ BF_SESSION=abc".
- * A line matches when its url starts the url asked for and its name is the name asked for;
- * the answer is "<name>=<value>". Without a store or a match the answer is false.
+ * As in WinINet, the name asked for is not used: the answer holds every cookie whose url starts
+ * the url asked for, "<name>=<value>; <name>=<value>". Without a store or a match it is false.
  */
 #include <stdio.h>
 #include <stdlib.h>
@@ -12,25 +12,24 @@
 int InternetGetCookie(const char *url, const char *name, char *data, unsigned int *size)
 {
 	const char *path = getenv("MIXI_COOKIES");
-	char line[1024], *cookie;
+	char line[1024], answer[4096] = "", *cookie;
 	FILE *f;
-	int found = 0;
 
 	if (path == NULL || (f = fopen(path, "r")) == NULL)
 		return 0;
-	while (!found && fgets(line, sizeof line, f) != NULL) {
+	while (fgets(line, sizeof line, f) != NULL) {
 		line[strcspn(line, "\r\n")] = '\0';
 		cookie = strchr(line, ' ');
 		if (cookie == NULL)
 			continue;
 		*cookie++ = '\0';
-		found = strncmp(url, line, strlen(line)) == 0
-			&& strncmp(cookie, name, strlen(name)) == 0 && cookie[strlen(name)] == '=';
+		if (strncmp(url, line, strlen(line)) == 0 && strlen(answer) + strlen(cookie) + 3 < sizeof answer)
+			strcat(strcat(answer, *answer ? "; " : ""), cookie);
 	}
 	fclose(f);
-	if (!found || strlen(cookie) + 1 > *size)
+	if (*answer == '\0' || strlen(answer) + 1 > *size)
 		return 0;
-	strcpy(data, cookie);
-	*size = strlen(cookie) + 1;
+	strcpy(data, answer);
+	*size = strlen(answer) + 1;
 	return 1;
 }

@@ -53,7 +53,7 @@ static class App
 	}
 }
 
-/// <summary>The stand-in mixi server on a free port, with the cookie store holding its session.</summary>
+/// <summary>The stand-in mixi server on a free port, with the cookie store holding its session and another cookie.</summary>
 public class MixiServer : IDisposable
 {
 	public const string Session = "test-session";
@@ -63,7 +63,7 @@ public class MixiServer : IDisposable
 	public MixiServer()
 	{
 		string cookies = Path.GetTempFileName();
-		File.WriteAllText(cookies, "http://mixi.jp/ BF_SESSION=" + Session + "\n");
+		File.WriteAllText(cookies, "http://mixi.jp/ BF_SESSION=" + Session + "\nhttp://mixi.jp/ lang=ja\n");
 		Environment.SetEnvironmentVariable("MIXI_COOKIES", cookies);
 		Write(Session, "", "");
 		var l = new TcpListener(IPAddress.Loopback, 0);

@@ -15,6 +15,8 @@ public class UpdateTests : IClassFixture<MixiServer>
 	public UpdateTests(MixiServer server)
 	{
 		this.server = server;
+		// The update dialog's worker must leave its window to the window's own thread.
+		Control.CheckForIllegalCrossThreadCalls = true;
 	}
 
 	static HttpPage Page(string page) => HttpRequestCenter.Instance.GetHttpPage("http://mixi.jp/" + page);
@@ -105,6 +107,39 @@ public class UpdateTests : IClassFixture<MixiServer>
 			dialog => log = ((TextBox)App.Get(dialog, "textBox")).Text + ((Button)App.Get(dialog, "buttonCancel")).Text);
 		Assert.Contains("エラーが発生しました", log);
 		Assert.EndsWith("閉じる", log);
+	}
+
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void ClosingDialogStopsUpdateWithoutError(bool cancelButton)
+	{
+		var root = new MixiObjectRoot();
+		root.Children.Add(new MixiObjectComponent("tab", MixiObjectType.TAB));
+		((MixiObject)root.Children[0]).Children.Add(new MixiObjectFactoryFolder("slow", "slow.pl?" + cancelButton));
+		var silent = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+		silent.Start();
+		var proxy = WebRequest.DefaultWebProxy;
+		WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", ((IPEndPoint)silent.LocalEndpoint).Port);
+		System.Threading.Thread worker = null;
+		var dialog = new UpdateForm(root);
+		try
+		{
+			App.WhileModal<UpdateForm>(() => dialog.ShowDialog(), 1000, d => {
+				worker = (System.Threading.Thread)App.Get(d, "updateThread");
+				if (cancelButton)
+					((Button)App.Get(d, "buttonCancel")).PerformClick();
+				else
+					d.Close();
+			});
+			Assert.True(worker.Join(3000));
+			Assert.DoesNotContain("エラー", ((TextBox)App.Get(dialog, "textBox")).Text);
+		}
+		finally
+		{
+			WebRequest.DefaultWebProxy = proxy;
+			silent.Stop();
+		}
 	}
 
 	[Fact]

@@ -979,6 +979,7 @@ namespace mixibrowse {
 			// ShowDialog blocks until the dialog closes, so the sidebar is rebuilt only after the
 			// update has finished with root.
 			sideBar.UpdateTab();
+			form.Dispose();
 		}
 
 		/// <summary>
@@ -1038,6 +1039,7 @@ namespace mixibrowse {
 		private void menuAbout_Click(object sender, System.EventArgs e) {
 			About form = new About();
 			form.ShowDialog(this);
+			form.Dispose();
 		}
 
 

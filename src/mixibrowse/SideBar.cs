@@ -150,6 +150,9 @@ namespace mixibrowse
 			// duplicating tabs. No tab is selected first: under Mono, clearing fails while a selected
 			// tab holds the focus.
 			tabControl.SelectedIndex = -1;
+			// The old pages and their trees are disposed, which also takes them off the control.
+			while(tabControl.TabPages.Count > 0)
+				tabControl.TabPages[0].Dispose();
 			tabControl.TabPages.Clear();
 			int nTab = 0;
 
@@ -290,7 +293,9 @@ namespace mixibrowse
 
 		private void SetFolderIcon(TreeViewEventArgs e)
 		{
-			// Index 1 is the opened-folder image and 0 the closed one.
+			// Index 1 is the opened-folder image and 0 the closed one. A community keeps its own.
+			if(((MixiObject)e.Node.Tag).Type == MixiObjectType.COMMUNITY)
+				return;
 			e.Node.ImageIndex = e.Node.SelectedImageIndex =
 				(e.Action == TreeViewAction.Expand ? (short)1 : (short)0);
 		}

@@ -86,19 +86,30 @@ namespace mixibrowse
 					}
 				}
 				// Reached only when every update succeeded. On error the dialog stays open with
-				// the message and stack trace, and the button changes to "close" either way.
-				this.Close();
+				// the message and stack trace, and the button changes to "close" either way. The
+				// window is changed on its own thread only.
+				BeginInvoke(new MethodInvoker(Close));
+			}
+			catch(ThreadAbortException)
+			{
+				// Closing the dialog aborted the update: nothing is written to it, and the abort
+				// goes on at the end of this block, past the lines below.
 			}
 			catch(Exception e)
 			{
-				textBox.Text = (textBox.Text + "\r\n■■■ エラーが発生しました ■■■\r\n" +
+				LogUpdate("\r\n■■■ エラーが発生しました ■■■\r\n" +
 					e.Message + "\r\n\r\n■■■ 詳細情報 ■■■\r\n" + e.ToString());
 			}
-			finally
-			{
-				updateThread = null;
-				buttonCancel.Text = "閉じる";
-			}
+			BeginInvoke(new MethodInvoker(UpdateEnded));
+		}
+
+		/// <summary>
+		/// Runs on the window's thread once the worker has ended without being aborted.
+		/// </summary>
+		private void UpdateEnded()
+		{
+			updateThread = null;
+			buttonCancel.Text = "閉じる";
 		}
 
 		private delegate void LogUpdateDelegate(string line);
@@ -174,16 +185,25 @@ namespace mixibrowse
 		#endregion
 
 		/// <summary>
-		/// Aborts the worker if it is still running, then closes.
+		/// Closes; closing aborts the worker if it is still running.
 		/// </summary>
 		private void buttonCancel_Click(object sender, System.EventArgs e)
+		{
+			this.Close();
+		}
+
+		/// <summary>
+		/// However the dialog closes, the worker is stopped before the window goes, so it writes
+		/// to no closed window.
+		/// </summary>
+		protected override void OnClosing(CancelEventArgs e)
 		{
 			if(updateThread != null)
 			{
 				updateThread.Abort();
 				updateThread = null;
 			}
-			this.Close();
+			base.OnClosing(e);
 		}
 
 	}

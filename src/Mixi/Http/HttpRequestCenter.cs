@@ -340,9 +340,10 @@ namespace Mixi.Http
             // Only a value starting with BF_SESSION= is used. Anything else adds no cookie.
             if (strCookie.StartsWith("BF_SESSION="))
             {
-                // BF_SESSION=<session id>; path=/; domain=mixi.jp
+                // The store answers every cookie of the site, "BF_SESSION=<session id>; <name>=<value>",
+                // so the session id ends at the first ';'. The cookie gets path=/; domain=mixi.jp.
                 Cookie cookie = new Cookie("BF_SESSION",
-                    strCookie.Substring("BF_SESSION=".Length), "/", "mixi.jp");
+                    strCookie.Substring("BF_SESSION=".Length).Split(';')[0], "/", "mixi.jp");
                 cookieContainer.Add(cookie);
             }
         }
