@@ -144,16 +144,16 @@ namespace mixibrowse
 
 		public void Serialise(string path)
 		{
-			XmlSerializer xmls0 = new XmlSerializer(typeof(Settings));
+			XmlSerializer serializer = new XmlSerializer(typeof(Settings));
 			using (TextWriter writer = new StreamWriter(path))
 			{
-				xmls0.Serialize(writer, this);
+				serializer.Serialize(writer, this);
 			}
 		}
 
 		public static Settings Deserialise(string path)
 		{
-			XmlSerializer xmls0 = new XmlSerializer(typeof(Settings));
+			XmlSerializer serializer = new XmlSerializer(typeof(Settings));
 			Settings settings;
 			XmlReaderSettings readerSettings = new XmlReaderSettings();
 			// DTDs are refused and no resolver is set, so the file cannot pull in external
@@ -163,7 +163,7 @@ namespace mixibrowse
 			using (TextReader reader = new StreamReader(path))
 			using (XmlReader xmlReader = XmlReader.Create(reader, readerSettings))
 			{
-				settings = (Settings)xmls0.Deserialize(xmlReader);
+				settings = (Settings)serializer.Deserialize(xmlReader);
 			}
 			return settings;
 		}

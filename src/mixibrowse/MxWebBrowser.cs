@@ -47,7 +47,7 @@ public class MxWebBrowser : AxSHDocVw.AxWebBrowser
 
 	public MxWebBrowser()
 	{
-		CommandStateChange += new AxSHDocVw.DWebBrowserEvents2_CommandStateChangeEventHandler(OnCommandStatusChange);
+		CommandStateChange += new AxSHDocVw.DWebBrowserEvents2_CommandStateChangeEventHandler(OnCommandStateChange);
 	}
 	
 	public bool Backable
@@ -62,7 +62,7 @@ public class MxWebBrowser : AxSHDocVw.AxWebBrowser
 		set {}
 	}
 
-	private void OnCommandStatusChange(object sender,
+	private void OnCommandStateChange(object sender,
 	                    AxSHDocVw.DWebBrowserEvents2_CommandStateChangeEvent e)
 	{
 		// Command 1 is the forward state and command 2 the back state. Backable and Forwardable

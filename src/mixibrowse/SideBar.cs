@@ -187,7 +187,7 @@ namespace mixibrowse
 				tree.KeyDown +=new KeyEventHandler(tree_KeyDown);
 				tree.MouseDown += new MouseEventHandler(tree_MouseDown);
 				tree.AfterExpand +=new TreeViewEventHandler(tree_AfterExpand);
-				tree.AfterCollapse +=new TreeViewEventHandler(tree_AfterCollaspe);
+				tree.AfterCollapse +=new TreeViewEventHandler(tree_AfterCollapse);
 
 				tab.Controls.Add(tree);
 				tabControl.TabPages.Add(tab);
@@ -243,26 +243,26 @@ namespace mixibrowse
 
 			if(!moc.IsLeaf)
 			{
-				MixiObjectComponent moc2 = (MixiObjectComponent)moc;
+				MixiObjectComponent component = (MixiObjectComponent)moc;
 				// A MaxChildren of 0 or -1 means no limit; with 5, only the first 5 children are
 				// visited. The count includes children that UpdateTree drops, so dropped items
 				// still use up the limit.
 				int maxChildren = -1;
-				if(moc2 is MixiObjectFactoryFolder)
-					maxChildren = ((MixiObjectFactoryFolder)moc2).MaxChildren;
+				if(component is MixiObjectFactoryFolder)
+					maxChildren = ((MixiObjectFactoryFolder)component).MaxChildren;
 				if(maxChildren == -1 || maxChildren == 0)
 					maxChildren = -1;
 
 				int i = 0;
-				foreach(Object obj2 in moc2.Children)
+				foreach(Object child in component.Children)
 				{
-					UpdateTree(obj2, node.Nodes);
+					UpdateTree(child, node.Nodes);
 					i++;
 					if(maxChildren != -1 &&  i >= maxChildren)
 						break;
 				}
 				// Expanded after the children are added, restoring the state saved in the model.
-				if(moc2.Expanded)
+				if(component.Expanded)
 					node.Expand();
 			}
 		}
@@ -325,7 +325,7 @@ namespace mixibrowse
 				((MixiObjectComponent)e.Node.Tag).Expanded = true;
 		}
 		
-		private void tree_AfterCollaspe(object sender, TreeViewEventArgs e)
+		private void tree_AfterCollapse(object sender, TreeViewEventArgs e)
 		{
 			this.SetFolderIcon(e);
 			if(e.Node.Tag is MixiObjectComponent)

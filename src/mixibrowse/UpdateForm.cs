@@ -64,13 +64,13 @@ namespace mixibrowse
 			try
 			{
 				MixiObjectFactoryFolder factory;
-				foreach(MixiObject moc in root.Children)
+				foreach(MixiObject tab in root.Children)
 				{
-					foreach(MixiObject moc2 in moc.Children)
+					foreach(MixiObject child in tab.Children)
 					{
-						if(moc2 is MixiObjectFactoryFolder)
+						if(child is MixiObjectFactoryFolder)
 						{
-							factory = (MixiObjectFactoryFolder)moc2;
+							factory = (MixiObjectFactoryFolder)child;
 							try
 							{
 								// Detached in finally so a failing factory keeps no reference to

@@ -40,7 +40,7 @@ namespace Mixi.Object
 		/// </summary>
 		public void Load(string path)
 		{
-			XmlSerializer xmls0 = new XmlSerializer(typeof(MixiObjectRoot));
+			XmlSerializer serializer = new XmlSerializer(typeof(MixiObjectRoot));
 			MixiObjectRoot loaded;
 			XmlReaderSettings readerSettings = new XmlReaderSettings();
 			readerSettings.DtdProcessing = DtdProcessing.Prohibit;
@@ -48,7 +48,7 @@ namespace Mixi.Object
 			using (TextReader reader = new StreamReader(path))
 			using (XmlReader xmlReader = XmlReader.Create(reader, readerSettings))
 			{
-				loaded = (MixiObjectRoot)xmls0.Deserialize(xmlReader);
+				loaded = (MixiObjectRoot)serializer.Deserialize(xmlReader);
 			}
 			Children.Clear();
 			Children.AddRange(loaded.Children);
@@ -56,10 +56,10 @@ namespace Mixi.Object
 
 		public void Save(string path)
 		{
-			XmlSerializer xmls0 = new XmlSerializer(typeof(MixiObjectRoot));
+			XmlSerializer serializer = new XmlSerializer(typeof(MixiObjectRoot));
 			using (TextWriter writer = new StreamWriter(path))
 			{
-				xmls0.Serialize(writer, this);
+				serializer.Serialize(writer, this);
 			}
 		}
 	}
