@@ -189,9 +189,8 @@ namespace mixibrowse {
 		public void SaveSettings() {
 	        // This stores the client size, not the outer window size, and LoadSettings restores it
 	        // as ClientSize, so both sides must change together.
-	        System.Drawing.Rectangle r = new Rectangle(this.Location, this.ClientSize);
-	        settings.WindowLocation = r.Location;
-	        settings.WindowSize = r.Size;
+	        settings.WindowLocation = this.Location;
+	        settings.WindowSize = this.ClientSize;
 	        settings.IsMaximized = this.WindowState == FormWindowState.Maximized;
 			settings.SideBarWidth = sideBar.Width;
 

@@ -297,7 +297,7 @@ namespace mixibrowse
 			if(((MixiObject)e.Node.Tag).Type == MixiObjectType.COMMUNITY)
 				return;
 			e.Node.ImageIndex = e.Node.SelectedImageIndex =
-				(e.Action == TreeViewAction.Expand ? (short)1 : (short)0);
+				(e.Action == TreeViewAction.Expand ? 1 : 0);
 		}
 		
 		private void tree_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
@@ -340,7 +340,6 @@ namespace mixibrowse
 		{
 			try
 			{
-				this.form = form;
 				root = form.MixiObjectRoot;
 				UpdateTab();
 			}

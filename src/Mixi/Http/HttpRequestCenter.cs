@@ -157,9 +157,7 @@ namespace Mixi.Http
 
 				// The shared container carries the session cookie read once from the system cookie
 				// store.
-				CookieContainer container = HttpRequestCenter.Instance.CookieContainer;
-
-				request.CookieContainer = container;
+				request.CookieContainer = HttpRequestCenter.Instance.CookieContainer;
 				response =
 					(HttpWebResponse)request.GetResponse();
 
